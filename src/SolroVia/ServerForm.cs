@@ -565,6 +565,8 @@ namespace SolroVia
                     // Every successful backup is appended to the saved list in user settings, and
                     // the list box is rebuilt from that list.
                     SolroVia.Properties.Settings.Default.DB_BK_FileNames.Add(sDBPath);
+                    // A list still at its default is not written by Save until it is assigned back.
+                    SolroVia.Properties.Settings.Default["DB_BK_FileNames"] = SolroVia.Properties.Settings.Default.DB_BK_FileNames;
                     SolroVia.Properties.Settings.Default.Save();
 
                     if (!object.Equals(SolroVia.Properties.Settings.Default.DB_BK_FileNames, null))
@@ -575,7 +577,7 @@ namespace SolroVia
                             lstBxBKFiles.Items.Add(item);
                         }
                     }
-                    this.txtBxDbRestorePath.Text = sDBFile;
+                    this.txtBxDbRestorePath.Text = sDBPath;
 
                     // When this handler runs for a button whose text is "Restore", success and
                     // error messages are suppressed so the caller's flow is not interrupted.

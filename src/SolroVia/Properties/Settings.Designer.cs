@@ -13,7 +13,7 @@ namespace SolroVia.Properties {
             }
         }
         
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.ConnectionString)]
         [global::System.Configuration.DefaultSettingValueAttribute("Data Source=pos-db.example\\SQLEXPRESS;Initial Catalog=CYVORIO;Persist Security Info=True" +
@@ -24,9 +24,11 @@ namespace SolroVia.Properties {
             }
         }
 
-        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Default_Backup.bak")]
+        [global::System.Configuration.DefaultSettingValueAttribute("<?xml version=\"1.0\" encoding=\"utf-16\"?>\r\n<ArrayOfString xmlns:xsi=\"http://www.w3." +
+            "org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\">\r\n  <s" +
+            "tring>Default_Backup.bak</string>\r\n</ArrayOfString>")]
         public global::System.Collections.Specialized.StringCollection DB_BK_FileNames {
             get {
                 return ((global::System.Collections.Specialized.StringCollection)(this["DB_BK_FileNames"]));
