@@ -141,6 +141,11 @@ namespace SolroVia
 
                             sqlComm.ExecuteScalar();
 
+                            // Once the attach succeeds the script must not run over the attached
+                            // database, even if a login change below fails; the next start then
+                            // finds sa still on the setup password and changeCntr switches it.
+                            cyvorioAttach = false;
+
                             // These three statements match changeCntr: sa defaults to CYVORIO and
                             // is moved from the setup password to the running password. After
                             // this, only the running password connects.
@@ -152,10 +157,6 @@ namespace SolroVia
 
                             sqlComm.CommandText = "ALTER LOGIN [sa] WITH PASSWORD=N'<SA_PASSWORD>'";
                             sqlComm.ExecuteNonQuery();
-
-                            // This is reached only when the attach and all three login changes
-                            // succeed. It stops the script from running over an attached database.
-                            cyvorioAttach = false;
                         }
                         catch (Exception)
                         {
@@ -268,6 +269,7 @@ namespace SolroVia
             string sDBName = getServerNameFromConnStr(connStr);
 
             /* saving all information in the registry */
+            regkeyServerOpt.Close();
             regkeyServerOpt =
                 Registry.CurrentUser.CreateSubKey
                 ("Software\\SalesApplication\\Config\\DB_Server");
@@ -498,15 +500,16 @@ namespace SolroVia
             {
                 FolderBrowserDialog saveFile = new FolderBrowserDialog();
 
-                // GetDirectoryName on the stored path, which ends in a separator, gives the folder
-                // itself.
-                saveFile.SelectedPath = Path.GetDirectoryName(this.txtBxDbBkPath.Text);
+                // The dialog opens in the backup folder itself, with or without a trailing
+                // separator.
+                saveFile.SelectedPath = this.txtBxDbBkPath.Text;
 
                 DialogResult result = saveFile.ShowDialog();
 
                 if (result == DialogResult.OK)
                 {
                     this.txtBxDbBkPath.Text = saveFile.SelectedPath;
+                    regkeyServerOpt.Close();
                     regkeyServerOpt =
                        Registry.CurrentUser.CreateSubKey
                        ("Software\\SalesApplication\\Config\\DB_Server");
@@ -553,10 +556,11 @@ namespace SolroVia
             {
                 SqlCommand sqlComm = new SqlCommand(strCmd,sqlCon);
                 sqlComm.Parameters.AddWithValue("@backupPath", sDBPath);
-                sqlCon.Open();
                 try
                 {
+                    sqlCon.Open();
                     sqlComm.ExecuteNonQuery();
+                    regkeyServerOpt.Close();
                     regkeyServerOpt =
                       Registry.CurrentUser.CreateSubKey
                       ("Software\\SalesApplication\\Config\\DB_Server");
@@ -678,13 +682,18 @@ namespace SolroVia
                             String sRest = "RESTORE DATABASE [CYVORIO] FROM DISK = @restorePath WITH REPLACE";
                             sqlComm = new SqlCommand(sRest, sqlConn);
                             sqlComm.Parameters.AddWithValue("@restorePath", txtBxDbRestorePath.Text);
-                            sqlComm.ExecuteNonQuery();
-
-                            // The database is returned to multi-user only when the restore
-                            // succeeds. After a failure it stays in single-user mode.
-                            sUse = "ALTER DATABASE [CYVORIO] SET Multi_User";
-                            sqlComm = new SqlCommand(sUse, sqlConn);
-                            sqlComm.ExecuteNonQuery();
+                            try
+                            {
+                                sqlComm.ExecuteNonQuery();
+                            }
+                            finally
+                            {
+                                // The database is returned to multi-user whether or not the
+                                // restore succeeds.
+                                sUse = "ALTER DATABASE [CYVORIO] SET Multi_User";
+                                sqlComm = new SqlCommand(sUse, sqlConn);
+                                sqlComm.ExecuteNonQuery();
+                            }
 
                             RestoreSuccess = true;
                         }

@@ -181,7 +181,10 @@ namespace SolroVia.Tests
                 restorePath = Find<TextBox>(form, "txtBxDbRestorePath").Text;
                 Find<TextBox>(form, "txtBxDbBkPath").Text = folder + "-missing";
                 Click(form, "btnBKDB");
+                Settings.Default["CYVORIO_ConnectionString"] = Local.Replace("localhost", "localhost,1");
+                Click(form, "btnBKDB");
             });
+            Assert.Equal(3, messages.Count);
             Assert.Equal("Database Successfully Backup.", messages[0]);
             Assert.StartsWith("Cannot open backup device '" + folder + "-missing\\SolroVia_DB_Backup_", messages[1]);
             Assert.StartsWith(folder + "\\SolroVia_DB_Backup_", restorePath);
@@ -206,12 +209,13 @@ namespace SolroVia.Tests
             Assert.StartsWith("The media family on device '" + mdf + "' is incorrectly formed.", messages[1]);
             Assert.Equal(before, File.ReadAllBytes(mdf));
 
-            // As on SQL Server, the failed restore left CYVORIO in single-user mode.
+            // The failed restore gave CYVORIO back to all its users.
             SqlConnection.ClearAllPools();
-            using (var conn = new SqlConnection(Local.Replace("CYVORIO", "master")))
+            using (var first = new SqlConnection(Local))
+            using (var second = new SqlConnection(Local))
             {
-                conn.Open();
-                new SqlCommand("ALTER DATABASE [CYVORIO] SET Multi_User", conn).ExecuteNonQuery();
+                first.Open();
+                second.Open();
             }
         }
 
