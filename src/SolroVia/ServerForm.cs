@@ -132,8 +132,8 @@ namespace SolroVia
                         {
                             // This attaches existing CYVORIO.mdf and CYVORIO_Log.LDF files from
                             // the instance's default data and log folders. Any failure, such as
-                            // missing files, is swallowed, and the script path below builds the
-                            // database instead.
+                            // missing files, is swallowed; after a failed attach the script path
+                            // below builds the database instead.
                             sqlComm.CommandText =
                                 "CREATE DATABASE [CYVORIO] ON  PRIMARY ( NAME = N'CYVORIO_Data', FILENAME = N'" +
                                 strPath + "CYVORIO.mdf') LOG ON ( NAME = N'CYVORIO_Log', FILENAME = N'" +
