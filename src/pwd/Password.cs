@@ -11,7 +11,7 @@ namespace pwd
 
             int ms = 0, rNum = 0;
 
-            ms = Convert.ToInt32(DateTime.Now.Millisecond);
+            ms = DateTime.Now.Millisecond;
             Random r = new Random(ms);
 
             int i2 = 0, it = 0;
@@ -19,9 +19,7 @@ namespace pwd
             {
                 if (strToEncrypt[i2] == strA[i] && i2 < strToEncrypt.Length)
                 {
-                    int d = 2;
-                    int d2 = strA.Length / d;
-                    rNum = r.Next(0, d2);
+                    rNum = r.Next(0, strA.Length / 2);
 
                     strWord = strWord.Insert(it, strA.Substring(rNum, 1));
                     if (i + rNum >= strA.Length)
@@ -29,14 +27,12 @@ namespace pwd
                         strWord = strWord.Insert(it + 1, "\u00A0");//space
                         strWord = strWord.Insert(it + 2, strA.Substring(i - rNum, 1));
 
-                        it = it + 1;
-                        it = it + 2;
+                        it = it + 3;
                     }
                     else
                     {
                         strWord = strWord.Insert(it + 1, strA.Substring(i + rNum, 1));
-                        it = it + 1;
-                        it = it + 1;
+                        it = it + 2;
                     }
 
                     i2++;
@@ -53,7 +49,7 @@ namespace pwd
 
             int i2 = 0, it = 0, ix = 0;
 
-            if (!Equals(strToDecrypt, null))
+            if (strToDecrypt != null)
             {
                 for (int i = 0; i < strA.Length - 1 && i2 < strToDecrypt.Length - 1; i++)
                 {
@@ -67,16 +63,14 @@ namespace pwd
                             {
                                 strWord = strWord.Insert(it, strA.Substring(Math.Abs(i3 - ix), 1));
                                 it = it + 1;
-                                i2 = i2 + 1;
-                                i2 = i2 + 1;
+                                i2 = i2 + 2;
                                 break;
                             }
                             else if (strToDecrypt.Substring(i2 + 1, 1) == "\u00A0" && strToDecrypt.Substring(i2 + 2, 1) == strA.Substring(i3, 1))
                             {
                                 strWord = strWord.Insert(it, strA.Substring(Math.Abs(i3 + ix), 1));
                                 it = it + 1;
-                                i2 = i2 + 1;
-                                i2 = i2 + 2;
+                                i2 = i2 + 3;
                                 break;
                             }
                         }
