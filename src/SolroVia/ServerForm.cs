@@ -127,7 +127,7 @@ namespace SolroVia
                         sqlComm.CommandText = "SELECT  SERVERPROPERTY('InstanceDefaultLogPath') AS InstanceDefaultLogPath";
                         string strLogPath = Convert.ToString(sqlComm.ExecuteScalar());
 
-                        bool cyvorioAttach = true;
+                        bool attachFailed = true;
                         try
                         {
                             // This attaches existing CYVORIO.mdf and CYVORIO_Log.LDF files from
@@ -143,10 +143,10 @@ namespace SolroVia
 
                             // Once the attach succeeds the script must not run over the attached
                             // database, even if a login change below fails; the next start then
-                            // finds sa still on the setup password and changeCntr switches it.
-                            cyvorioAttach = false;
+                            // finds sa still on the setup password and changeSaLogin switches it.
+                            attachFailed = false;
 
-                            // These three statements match changeCntr: sa defaults to CYVORIO and
+                            // These three statements match changeSaLogin: sa defaults to CYVORIO and
                             // is moved from the setup password to the running password. After
                             // this, only the running password connects.
                             sqlComm.CommandText = "ALTER LOGIN [sa] WITH DEFAULT_DATABASE=[cyvorio]";
@@ -168,9 +168,9 @@ namespace SolroVia
                         sqlConn.Close();
 
                         // The script runs only when the attach above failed, because a successful
-                        // attach clears cyvorioAttach. ExecuteBatchNonQuery opens the connection
+                        // attach clears attachFailed. ExecuteBatchNonQuery opens the connection
                         // itself, so the Close just before this is required.
-                        if (cyvorioAttach && ExecuteBatchNonQuery(strSQL, sqlConn))
+                        if (attachFailed && ExecuteBatchNonQuery(strSQL, sqlConn))
                         {
                             try
                             {
@@ -248,11 +248,11 @@ namespace SolroVia
                     ";Persist Security Info=True;User ID=sa;Password=<SA_SETUP_PASSWORD>";
 
                 // When only the setup password works, the database exists but sa was never
-                // switched over. changeCntr switches it, and the method reports that the database
+                // switched over. changeSaLogin switches it, and the method reports that the database
                 // exists.
                 if (IsServerConnected(conStrNoDb) && IsServerConnected(connStrCYVORIO))
                 {
-                    changeCntr(conStrNoDb);
+                    changeSaLogin(conStrNoDb);
                     exists = true;
                 }
             }
@@ -266,7 +266,7 @@ namespace SolroVia
             string connStr = SolroVia.Properties.Settings.Default["CYVORIO_ConnectionString"].ToString();
             // The server name is read from the saved connection string before it is overwritten,
             // so the comparison below detects a change of server.
-            string sDBName = getServerNameFromConnStr(connStr);
+            string sDBServer = getServerNameFromConnStr(connStr);
 
             /* saving all information in the registry */
             regkeyServerOpt.Close();
@@ -289,7 +289,7 @@ namespace SolroVia
             SolroVia.Properties.Settings.Default.Save();
 
             /* If the compute name/server was changed we need to restart the application */
-            if (sDBName.ToUpper() != this.txtBxDBServerName.Text.Trim().ToUpper())
+            if (sDBServer.ToUpper() != this.txtBxDBServerName.Text.Trim().ToUpper())
             {
                 TopMost = true;
                 MessageBox.Show(
@@ -316,9 +316,9 @@ namespace SolroVia
             // offset of ';' within the rest of the string), and the result is
             // "pos-db.example\SQLEXPRESS".
             int posStart = ConnStr.IndexOf("Data Source=") + 12;
-            string tmpStr1 = ConnStr.Substring(posStart);
+            string afterSource = ConnStr.Substring(posStart);
 
-            int posEnd = tmpStr1.IndexOf(";");
+            int posEnd = afterSource.IndexOf(";");
             // posEnd is measured from posStart, so it serves as the length argument here.
             serverName = ConnStr.Substring(posStart, posEnd);
 
@@ -393,12 +393,12 @@ namespace SolroVia
 
         private void btnTestConn_Click(object sender, EventArgs e)
         {
-            string conString =
+            string conStrSetup =
                "Data Source=" +
                this.txtBxDBServerName.Text +
                ";Persist Security Info=True;User ID=sa;Password=<SA_SETUP_PASSWORD>";
 
-            string conStrCYVORIO =
+            string conStrRunning =
                "Data Source=" +
                this.txtBxDBServerName.Text +
                ";Persist Security Info=True;User ID=sa;Password=<SA_PASSWORD>";
@@ -406,7 +406,7 @@ namespace SolroVia
             // The running password is tried first. If only the setup password works, sa is
             // switched over before success is reported, so a successful test leaves the server
             // ready for normal use.
-            if (IsServerConnected(conStrCYVORIO))
+            if (IsServerConnected(conStrRunning))
             {
                 TopMost = true;
                 MessageBox.Show("Connection to " + this.txtBxDBServerName.Text + " was SUCCESSFUL!!!", "Checking DB2 Connection", MessageBoxButtons.OK, MessageBoxIcon.None);
@@ -414,9 +414,9 @@ namespace SolroVia
             }
             else
             {
-                if (IsServerConnected(conString))
+                if (IsServerConnected(conStrSetup))
                 {
-                    if (changeCntr(conString))
+                    if (changeSaLogin(conStrSetup))
                     {
                         TopMost = true;
                         MessageBox.Show("Connection to " + this.txtBxDBServerName.Text + " was SUCCESSFUL!!!", "Checking DB Connection", MessageBoxButtons.OK, MessageBoxIcon.None);
@@ -432,7 +432,7 @@ namespace SolroVia
             }
         }
 
-        private bool changeCntr(string connStr)
+        private bool changeSaLogin(string connStr)
         {
             bool change = false;
 
@@ -498,17 +498,17 @@ namespace SolroVia
             if (thisComputer.ToUpper().Trim() == sDBServer.ToUpper().Trim() ||
                 sDBServer.ToUpper().Trim() == "LOCALHOST")
             {
-                FolderBrowserDialog saveFile = new FolderBrowserDialog();
+                FolderBrowserDialog folderDialog = new FolderBrowserDialog();
 
                 // The dialog opens in the backup folder itself, with or without a trailing
                 // separator.
-                saveFile.SelectedPath = this.txtBxDbBkPath.Text;
+                folderDialog.SelectedPath = this.txtBxDbBkPath.Text;
 
-                DialogResult result = saveFile.ShowDialog();
+                DialogResult result = folderDialog.ShowDialog();
 
                 if (result == DialogResult.OK)
                 {
-                    this.txtBxDbBkPath.Text = saveFile.SelectedPath;
+                    this.txtBxDbBkPath.Text = folderDialog.SelectedPath;
                     regkeyServerOpt.Close();
                     regkeyServerOpt =
                        Registry.CurrentUser.CreateSubKey
@@ -654,13 +654,13 @@ namespace SolroVia
                 {
                     bool RestoreSuccess = false;
 
-                    DialogResult result3 = DialogResult.No;
-                    result3 = MessageBox.Show(
+                    DialogResult result = DialogResult.No;
+                    result = MessageBox.Show(
                         "Are you sure you want to restore the database with the contents of " + txtBxDbRestorePath.Text +
                         "?\r\n\r\nAll your current data is going to be backup and then overwritten with the new database.",
                         "Database Restore", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 
-                    if (result3 == DialogResult.Yes)
+                    if (result == DialogResult.Yes)
                     {
                         string sCon = "Data Source=" + this.txtBxDBServerName.Text
                             + ";Initial Catalog=CYVORIO;Persist Security Info=True;User ID=sa;Password=<SA_PASSWORD>";
@@ -727,11 +727,11 @@ namespace SolroVia
 
             String sName = Environment.MachineName;
             String connStr = SolroVia.Properties.Settings.Default["CYVORIO_ConnectionString"].ToString();
-            String sDBName = getServerNameFromConnStr(connStr);
+            String sDBServer = getServerNameFromConnStr(connStr);
 
             // The comparison ignores case. "localhost" is the only alias treated as local; for
             // example "." or "(local)" would not match.
-            if (sName.ToUpper() == sDBName.ToUpper() || sDBName.ToUpper() == "LOCALHOST")
+            if (sName.ToUpper() == sDBServer.ToUpper() || sDBServer.ToUpper() == "LOCALHOST")
             {
                 iAmTheOne = true;
             }
@@ -741,22 +741,22 @@ namespace SolroVia
 
         private void btnBrowseRestore_Click(object sender, EventArgs e)
         {
-            OpenFileDialog saveFile = new OpenFileDialog();
-            saveFile.RestoreDirectory = true;
-            saveFile.Title = "Browse Database Backup Files";
-            saveFile.DefaultExt = "bak";
-            saveFile.Filter = "bak files (*.bak)|*.bak|All files (*.*)|*.*";
-            saveFile.CheckFileExists = true;
-            saveFile.CheckPathExists = true;
-            saveFile.Multiselect = false;
+            OpenFileDialog openFile = new OpenFileDialog();
+            openFile.RestoreDirectory = true;
+            openFile.Title = "Browse Database Backup Files";
+            openFile.DefaultExt = "bak";
+            openFile.Filter = "bak files (*.bak)|*.bak|All files (*.*)|*.*";
+            openFile.CheckFileExists = true;
+            openFile.CheckPathExists = true;
+            openFile.Multiselect = false;
 
             // Call the ShowDialog method to show the dialog box.
-            DialogResult result = saveFile.ShowDialog();
+            DialogResult result = openFile.ShowDialog();
 
             // Process input if the user clicked OK.
             if (result == DialogResult.OK)
             {
-                this.txtBxDbRestorePath.Text = saveFile.FileName;
+                this.txtBxDbRestorePath.Text = openFile.FileName;
             }
         }
 
