@@ -78,9 +78,7 @@ namespace SolroVia
                     string serverName = "localhost";
                     string backupFileFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
 
-                    string DirectorySeparator = Convert.ToString(Path.DirectorySeparatorChar);
-
-                    backupFileFolder = backupFileFolder + DirectorySeparator;
+                    backupFileFolder = backupFileFolder + Path.DirectorySeparatorChar;
 
                     regkeyServerOpt.SetValue("ServerName", serverName, RegistryValueKind.String);
                     regkeyServerOpt.SetValue("DB_Backup_Path", backupFileFolder, RegistryValueKind.String);
@@ -531,13 +529,13 @@ namespace SolroVia
             /* Backing up properties */
             string connStr = SolroVia.Properties.Settings.Default["CYVORIO_ConnectionString"].ToString();
 
-            Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
+            Assembly thisExe = Assembly.GetExecutingAssembly();
             String sDBFile = thisExe.GetName().Name;
 
             // The "s" format gives yyyy-MM-ddTHH:mm:ss, and the colons are replaced because they
             // are not allowed in Windows file names. The result looks like
             // "<assembly>_DB_Backup_yyyy-MM-ddTHH-mm-ss.bak".
-            String timestamp = string.Format("{0:s}", (System.DateTime.Now)) + ".bak";
+            String timestamp = string.Format("{0:s}", DateTime.Now) + ".bak";
             timestamp = timestamp.Replace(":", "-");
             sDBFile = sDBFile + "_DB_Backup_" + timestamp;
 
@@ -573,7 +571,7 @@ namespace SolroVia
                     SolroVia.Properties.Settings.Default["DB_BK_FileNames"] = SolroVia.Properties.Settings.Default.DB_BK_FileNames;
                     SolroVia.Properties.Settings.Default.Save();
 
-                    if (!object.Equals(SolroVia.Properties.Settings.Default.DB_BK_FileNames, null))
+                    if (SolroVia.Properties.Settings.Default.DB_BK_FileNames != null)
                     {
                         this.lstBxBKFiles.Items.Clear();
                         foreach (String item in SolroVia.Properties.Settings.Default.DB_BK_FileNames)
@@ -623,7 +621,7 @@ namespace SolroVia
                 String sDBServer = Convert.ToString(regkeyServerOpt.GetValue("ServerName"));
                 lblBkFolder.Text = "Database Backup Folder On " + sDBServer + ": ";
 
-                if (!object.Equals(SolroVia.Properties.Settings.Default.DB_BK_FileNames, null))
+                if (SolroVia.Properties.Settings.Default.DB_BK_FileNames != null)
                 {
                     this.lstBxBKFiles.Items.Clear();
                     foreach (string item in SolroVia.Properties.Settings.Default.DB_BK_FileNames)
@@ -654,8 +652,7 @@ namespace SolroVia
                 {
                     bool RestoreSuccess = false;
 
-                    DialogResult result = DialogResult.No;
-                    result = MessageBox.Show(
+                    DialogResult result = MessageBox.Show(
                         "Are you sure you want to restore the database with the contents of " + txtBxDbRestorePath.Text +
                         "?\r\n\r\nAll your current data is going to be backup and then overwritten with the new database.",
                         "Database Restore", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
